@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace UnityEngine.Soomla.Traceback
 {
     /// <summary>
@@ -58,6 +60,14 @@ namespace UnityEngine.Soomla.Traceback
 
         public UnityNameValuePair(string key, V value) : base(key, value) { }
 
+    }
+
+    /// <summary>
+    /// A dictionary that serializable subclasses build on.
+    /// </summary>
+    public abstract class UnityDictionary<K, V> : Dictionary<K, V>
+    {
+        protected UnityDictionary() : base() { }
     }
 
     /// <summary>

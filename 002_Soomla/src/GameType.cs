@@ -1,0 +1,10 @@
+/// <summary>
+/// The game modes, numbered as the menu's mode buttons: Traditional draws from a boneyard, Block
+/// has none, All Fives scores the open ends.
+/// </summary>
+public enum GameType
+{
+	Traditional = 0,
+	BlockGame = 1,
+	AllFives = 2
+}
