@@ -1232,14 +1232,14 @@ public class GameManager : MonoBehaviour
 					txtHelp.DisplayMsg (Language.instance.Get ((int)XMLTag.teamCantPlay), false);
 			}
 		}
-		// If previous player locked the game, and the one who locked it has the smallest, the other players win
+		// Otherwise a side emptied its hand: the other side lost this round
 		else if((StaticData.playerCount > 2 && winningPlayer > 1) || (StaticData.playerCount == 2 && winningPlayer == 1))
 		{
-			txtHelp.DisplayMsg (Language.instance.Get ((int) XMLTag.youWin), false);
+			txtHelp.DisplayMsg (Language.instance.Get ((int) XMLTag.youdontWin), false);
 		}
 		else
 		{
-			txtHelp.DisplayMsg (Language.instance.Get ((int) XMLTag.youdontWin), false);
+			txtHelp.DisplayMsg (Language.instance.Get ((int) XMLTag.youWin), false);
 		}
 		
 		// Get the points

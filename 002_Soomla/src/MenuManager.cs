@@ -142,6 +142,10 @@ public class MenuManager : MonoBehaviour {
             StaticData.dominoIdx = PlayerPrefs.GetInt("dominoIdx");
         }
 
+        if (PlayerPrefs.HasKey("nosound")) {
+            StaticData.hasSound = false;
+        }
+
         // Index 0 of both backgrounds and tiles is always owned, whether or not anything was
         // bought.
         StaticData.bgAvailables.Add(0);

@@ -88,8 +88,13 @@ namespace UnityEngine
                 return world;
             }
             Vector3 turned = Turn(Turn(world - parentTransform.position, -parentTransform.yaw, 0), 0, -parentTransform.roll);
-            Vector3 scale = parentTransform.lossyScale;
-            return new Vector3(turned.x / scale.x, turned.y / scale.y, turned.z / scale.z);
+            return Divide(turned, parentTransform.lossyScale);
+        }
+
+        // A flat scale (the UI's z of 0) leaves that axis at 0.
+        static Vector3 Divide(Vector3 a, Vector3 b)
+        {
+            return new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
         }
 
         // A turn about z (+90 takes +x to +y), then about the vertical axis (+90 takes +z to +x).
@@ -114,8 +119,7 @@ namespace UnityEngine
             localPosition = Local(world);
             localEulerAngles.y = worldYaw - (newParent == null ? 0 : newParent.yaw);
             localEulerAngles.z = worldRoll - (newParent == null ? 0 : newParent.roll);
-            Vector3 parentScale = newParent == null ? Vector3.one : newParent.lossyScale;
-            localScale = new Vector3(scale.x / parentScale.x, scale.y / parentScale.y, scale.z / parentScale.z);
+            localScale = Divide(scale, newParent == null ? Vector3.one : newParent.lossyScale);
         }
 
         internal void AttachTo(Transform newParent)

@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+// Plays as a person would, from what the screen shows: the hand's white tiles can be played, and a
+// boneyard tile is tapped to draw.
+public static class Player
+{
+    static IEnumerable<T> All<T>()
+    {
+        return Engine.Roots.SelectMany(r => r.GetComponentsInChildren<T>(false));
+    }
+
+    public static GameManager Game
+    {
+        get { return All<GameManager>().FirstOrDefault(); }
+    }
+
+    public static bool Shown(string name)
+    {
+        return All<Transform>().Any(t => t.gameObject.name == name);
+    }
+
+    public static List<DominoManagerUI> Hand(bool playable = false)
+    {
+        return All<DominoManagerUI>().Where(d => d.transform.parent.gameObject.name == "MainPlayerHand"
+            && (!playable || d.GetComponent<Image>().color.r == 1)).ToList();
+    }
+
+    public static List<DominoManagerUI> Boneyard()
+    {
+        return All<DominoManagerUI>().Where(d => d.transform.parent.gameObject.name == "Boneyard").ToList();
+    }
+
+    static string At(Component c)
+    {
+        Vector3 p = c.transform.position;
+        return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    public static void Tap(Component c)
+    {
+        Program.Run("tap " + At(c));
+    }
+
+    public static void Drag(Component c, float x, float y)
+    {
+        Program.Run("drag " + At(c) + " " + x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+    }
+
+    // Plays until the hand ends: a white tile dragged onto the board, else a boneyard tile drawn.
+    public static void PlayHand(int limit = 200)
+    {
+        for (int i = 0; i < limit && !Shown("EndOfHand") && !Shown("EndOfGameBody"); i++)
+        {
+            List<DominoManagerUI> boneyard = Boneyard();
+            List<DominoManagerUI> playable = Hand(true);
+            if (boneyard.Count > 0)
+            {
+                Tap(boneyard[0]);
+            }
+            else if (playable.Count > 0)
+            {
+                Drag(playable[0], 540, 1100);
+            }
+            Program.Run("wait 1");
+        }
+    }
+}
