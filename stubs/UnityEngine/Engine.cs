@@ -20,6 +20,7 @@ namespace UnityEngine
         internal static List<KeyValuePair<double, Action>> invokes = new List<KeyValuePair<double, Action>>();
         internal static List<Object> pendingDestroys = new List<Object>();
         internal static List<Action> nextFrame = new List<Action>();
+        internal static List<System.Threading.Tasks.Task> requests = new List<System.Threading.Tasks.Task>();
         internal static bool building;
         internal static int pendingScene = -1;
         internal static double now;
@@ -64,6 +65,12 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            // While a request is in flight, a frame takes its real time, as on a device.
+            requests.RemoveAll(t => t.IsCompleted);
+            if (requests.Count > 0)
+            {
+                System.Threading.Tasks.Task.WaitAny(requests.ToArray(), (int)(FrameTime * 1000));
+            }
             frameCount++;
             now += FrameTime;
             Action[] due = nextFrame.ToArray();

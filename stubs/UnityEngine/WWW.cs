@@ -19,6 +19,7 @@ namespace UnityEngine
         public WWW(string url)
         {
             request = Get(Redirect(url));
+            Engine.requests.Add(request);
         }
 
         static string Redirect(string url)
