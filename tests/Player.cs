@@ -28,6 +28,22 @@ public static class Player
             && (!playable || d.GetComponent<Image>().color.r == 1)).ToList();
     }
 
+    // Tiles under the named parent, shown or not.
+    public static int Count(string parent)
+    {
+        return Engine.Roots.SelectMany(r => r.GetComponentsInChildren<Image>(true)).Count(d => d.transform.parent != null && d.transform.parent.gameObject.name == parent);
+    }
+
+    public static int BoardTiles()
+    {
+        return All<DominoManager>().Count();
+    }
+
+    public static Transform Find(string path)
+    {
+        return All<Transform>().First(t => (t.parent == null ? "" : t.parent.gameObject.name + "/") + t.gameObject.name == path || t.gameObject.name == path);
+    }
+
     public static List<DominoManagerUI> Boneyard()
     {
         return All<DominoManagerUI>().Where(d => d.transform.parent.gameObject.name == "Boneyard").ToList();

@@ -10,9 +10,7 @@ public class ScratchTests : World
     public void Scratch()
     {
         Program.Start();
-        Run("wait 2", "press AcceptGDPRConsent", "press OpenNewGameContainer 0", "wait 1", "press StartNewGame", "wait 3");
-        Player.PlayHand();
-        Run("wait 3");
+        Run("press OpenNewGameContainer 0", "wait 1", "press StartNewGame", "wait 1");
         log.WriteLine(output.ToString());
         log.WriteLine(Screen());
     }

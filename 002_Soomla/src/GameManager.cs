@@ -2761,12 +2761,12 @@ public class GameManager : MonoBehaviour
 			// Prices are indexed from 0 while design ids start at 1. A price is hidden once its
 			// design is owned.
 			bgPricesContainer.GetChild (i).gameObject.SetActive (!StaticData.bgAvailables.Contains (i + 1));
-			bgPricesContainer.GetChild (i).GetComponentInChildren<Text> ().text = StaticData.bgPrices [i].ToString ();
+			bgPricesContainer.GetChild (i).GetComponentInChildren<Text> (true).text = StaticData.bgPrices [i].ToString ();
 		}
 		childCount = dominoesPricesContainer.childCount;
 		for (int i = 0; i < childCount; i++) {
 			dominoesPricesContainer.GetChild (i).gameObject.SetActive (!StaticData.dominoesAvailables.Contains (i + 1));
-			dominoesPricesContainer.GetChild (i).GetComponentInChildren<Text> ().text = StaticData.dominoesPrices [i].ToString ();
+			dominoesPricesContainer.GetChild (i).GetComponentInChildren<Text> (true).text = StaticData.dominoesPrices [i].ToString ();
 		}
 	}
 

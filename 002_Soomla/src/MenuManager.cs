@@ -573,13 +573,13 @@ public class MenuManager : MonoBehaviour {
         int count = bgPricesContainer.childCount;
         for (int i = 0; i < count; i++) {
             bgPricesContainer.GetChild(i).gameObject.SetActive( ! StaticData.bgAvailables.Contains(i + 1));
-            bgPricesContainer.GetChild(i).GetComponentInChildren<Text>().text = StaticData.bgPrices[i].ToString();
+            bgPricesContainer.GetChild(i).GetComponentInChildren<Text>(true).text = StaticData.bgPrices[i].ToString();
         }
 
         count = dominoesPricesContainer.childCount;
         for (int i = 0; i < count; i++) {
             dominoesPricesContainer.GetChild(i).gameObject.SetActive( ! StaticData.dominoesAvailables.Contains(i + 1));
-            dominoesPricesContainer.GetChild(i).GetComponentInChildren<Text>().text = StaticData.dominoesPrices[i].ToString();
+            dominoesPricesContainer.GetChild(i).GetComponentInChildren<Text>(true).text = StaticData.dominoesPrices[i].ToString();
         }
     }
 
