@@ -5,11 +5,6 @@ using Xunit;
 
 public class MenuTests : World
 {
-    void Prefs(string json)
-    {
-        File.WriteAllText(prefsFile, json);
-    }
-
     static string Ago(TimeSpan age)
     {
         return (DateTime.UtcNow - age).ToString("yyyy-MM-dd HH:mm:ss");

@@ -77,4 +77,54 @@ public abstract class World : IDisposable
     {
         return Program.Screenshot();
     }
+
+    protected void Prefs(string json)
+    {
+        File.WriteAllText(prefsFile, json);
+    }
+
+    // The id of the tile (a, b), a <= b, in the board's order (0,0),(0,1)...(6,6).
+    protected static int Id(int a, int b)
+    {
+        return 7 * a - a * (a - 1) / 2 + b - a;
+    }
+
+    // Starts the program with a saved game of this mode (laid tiles as [[id, connected id], ...])
+    // and loads it from the menu's new-game panel.
+    protected void Load(int mode, string laid, string mine, string theirs, int turn = 0, int you = 0, int opponent = 0, string extraPrefs = "")
+    {
+        string save = "{\"started\":\"" + DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") + "\",\"laid\":" + laid + ",\"players\":[{\"ids\":" + mine + "},{\"ids\":" + theirs
+            + "}],\"handcount\":\"1\",\"you\":\"" + you + "\",\"opponent\":\"" + opponent + "\",\"playercount\":\"2\",\"turn\":\"" + turn + "\"}";
+        Prefs("{" + extraPrefs + "\"savedgame_" + mode + "\":" + System.Text.Json.JsonSerializer.Serialize(save) + "}");
+        Program.Start();
+        Run("press OpenNewGameContainer " + mode, "press LoadSavedGame", "wait 0.6");
+    }
+
+    protected static T Private<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
+    }
+
+    // Runs frames until the help message is on screen, for at most the given seconds.
+    protected static bool WaitFor(string message, float seconds = 10)
+    {
+        for (float t = 0; t < seconds && HelpText() != message; t += Engine.FrameTime)
+        {
+            Engine.Frame();
+        }
+        return HelpText() == message;
+    }
+
+    // The help message last put on screen.
+    protected static string HelpText()
+    {
+        foreach (GameObject root in Engine.Roots)
+        {
+            foreach (TextHelp help in root.GetComponentsInChildren<TextHelp>(true))
+            {
+                return help.textRect.GetComponent<UnityEngine.UI.Text>().text;
+            }
+        }
+        return null;
+    }
 }
