@@ -239,6 +239,18 @@ public class BoardTests : World
         Assert.Equal(stars == 1, Player.Shown("StarFull"));
     }
 
+    [Fact]
+    public void AllFivesGameWonMidHandStaysEnded()
+    {
+        Load(2, "[[" + Id(5, 5) + ",0]]", "[" + Id(0, 5) + "," + Id(1, 1) + "]", "[" + Id(2, 3) + "]", 0, 145);
+        Player.Drag(Player.Hand(true).Single(), 540, 1100);
+        Run("wait 5");
+        Assert.Equal("You won the game!", Text("EndOfGameBody/Title"));
+        Assert.False(PlayerPrefs.HasKey("savedgame_2"));
+        Run("press GoToMenuBtn", "wait 1");
+        Assert.False(PlayerPrefs.HasKey("savedgame_2"));
+    }
+
     static string State()
     {
         GameManager gm = Player.Game;

@@ -2675,6 +2675,8 @@ public class GameManager : MonoBehaviour
 
 	void EndOfGame()
 	{
+		// An All Fives play can end the game mid-hand, so the game is marked ended here too.
+		gameEnded = true;
 		starFullEndOfGame.gameObject.SetActive (false);
 
 		string savedgame = "savedgame_" + StaticData.gameType;
