@@ -96,8 +96,20 @@ public static class Program
     }
 
     // The active button of that name is clicked; else the scene script's public method of that
-    // name is called, as the scene's button would.
+    // name is called, as the scene's button would. What it throws is printed, as Unity logs it.
     static void Press(string name, int arg)
+    {
+        try
+        {
+            Click(name, arg);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e is TargetInvocationException ? e.InnerException : e);
+        }
+    }
+
+    static void Click(string name, int arg)
     {
         foreach (GameObject root in Engine.Roots)
         {

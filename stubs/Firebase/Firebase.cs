@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Firebase
 {
-    public static class FirebaseApp
+    class Namespace
     {
     }
 }

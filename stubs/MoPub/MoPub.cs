@@ -28,14 +28,14 @@ public class MoPubBase
 
     public enum AdPosition
     {
-        TopLeft, TopCenter, TopRight, Centered, BottomLeft, BottomCenter, BottomRight
+        BottomCenter
     }
 
     public static class Consent
     {
         public enum Status
         {
-            Unknown, Denied, DoNotTrack, PotentialWhitelist, Consented
+            Unknown, Consented
         }
     }
 }

@@ -84,7 +84,7 @@ namespace UnityEngine
 
     public enum TouchPhase
     {
-        Began, Moved, Stationary, Ended, Canceled
+        Began, Moved, Stationary, Ended
     }
 
     public struct Touch

@@ -143,10 +143,6 @@ namespace UnityEngine
         internal bool keepOnLoad;
         public Transform transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;

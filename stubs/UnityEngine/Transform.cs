@@ -142,11 +142,6 @@ namespace UnityEngine
                 Engine.roots.Add(gameObject);
             }
         }
-
-        internal string path
-        {
-            get { return parentTransform == null ? gameObject.name : parentTransform.path + "/" + gameObject.name; }
-        }
     }
 
     public class RectTransform : Transform
