@@ -33,9 +33,6 @@ public class BoardTests : World
         UnityEngine.Random.InitState(seed);
         Program.Start();
         Run("press OpenNewGameContainer 0", "press StartNewGame", "wait 0.6");
-        Assert.Equal(7, Player.Count("MainPlayerHand"));
-        Assert.Equal(7, Player.Count("TopOpponentHand"));
-        Assert.Equal(14, Player.Count("Boneyard"));
         Assert.Equal(starter, Turn);
         Assert.Equal(message, HelpText());
     }

@@ -1232,7 +1232,7 @@ public class GameManager : MonoBehaviour
 					txtHelp.DisplayMsg (Language.instance.Get ((int)XMLTag.teamCantPlay), false);
 			}
 		}
-		// Otherwise a side emptied its hand: the other side lost this round
+		// Otherwise a side emptied its hand and won this round; the other side lost it
 		else if((StaticData.playerCount > 2 && winningPlayer > 1) || (StaticData.playerCount == 2 && winningPlayer == 1))
 		{
 			txtHelp.DisplayMsg (Language.instance.Get ((int) XMLTag.youdontWin), false);
