@@ -3,7 +3,6 @@
 // parent. Parsing hands on to System.Text.Json.
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using System.Text;
 using System.Text.Json;
 
