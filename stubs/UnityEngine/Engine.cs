@@ -263,24 +263,43 @@ namespace UnityEngine
         // Calls a method found by name, private or public, if the behaviour's class has one.
         internal static void Call(object target, string method, params object[] args)
         {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            MethodInfo m = Find(target.GetType(), method, args.Length);
+            if (m == null)
             {
-                foreach (MethodInfo m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                return;
+            }
+            try
+            {
+                m.Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                Console.WriteLine(e.InnerException);
+            }
+        }
+
+        // Each class is searched once for each method name (Update is asked every frame).
+        static readonly Dictionary<string, MethodInfo> found = new Dictionary<string, MethodInfo>();
+
+        static MethodInfo Find(Type target, string method, int argCount)
+        {
+            string key = target.FullName + "." + method + "/" + argCount;
+            if (!found.TryGetValue(key, out MethodInfo result))
+            {
+                for (Type type = target; type != null && result == null; type = type.BaseType)
                 {
-                    if (m.Name == method && m.GetParameters().Length == args.Length)
+                    foreach (MethodInfo m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        try
+                        if (m.Name == method && m.GetParameters().Length == argCount)
                         {
-                            m.Invoke(target, args);
+                            result = m;
+                            break;
                         }
-                        catch (TargetInvocationException e)
-                        {
-                            Console.WriteLine(e.InnerException);
-                        }
-                        return;
                     }
                 }
+                found[key] = result;
             }
+            return result;
         }
     }
 }

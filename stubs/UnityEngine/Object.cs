@@ -91,7 +91,6 @@ namespace UnityEngine
             GameObject source = original as GameObject ?? (original as Component).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject clone = source.CloneTree(map);
-            clone.transform.parentTransform = null;
             clone.transform.AttachTo(parent);
             if (placed)
             {
