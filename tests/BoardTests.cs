@@ -156,6 +156,23 @@ public class BoardTests : World
     }
 
     [Fact]
+    public void AHandOfOnlyTheDoubleBlankHasNotGoneOut()
+    {
+        // Going out against a lone (0,0) wins the round.
+        Load(0, "[[" + Id(3, 4) + ",-1]]", "[" + Id(4, 5) + "]", "[" + Id(0, 0) + "]");
+        Player.Drag(Player.Hand(true).Single(), 540, 1100);
+        Assert.True(WaitFor("Domino!\nYou won this round!"));
+        Assert.Equal(0, Private<int>(Player.Game, "winningPlayer"));
+
+        // A blocked hand whose lowest side holds only (0,0) is blocked, and that side scores.
+        Restart();
+        Load(1, "[[" + Id(3, 4) + ",-1]]", "[" + Id(1, 2) + "]", "[" + Id(0, 0) + "]");
+        Assert.True(WaitFor("Blocked! The player with the lowest dots on dominoes win."));
+        Run("wait 4");
+        Assert.Equal("3", Text("OpponentTotalCount"));
+    }
+
+    [Fact]
     public void RatingIsAskedEveryTwentiethContinueUntilFiveStars()
     {
         Load(0, "[[27,0]]", "[" + Id(5, 6) + "]", "[" + Id(0, 1) + "]", 0, 0, 0, "\"ratecalls\":19,");

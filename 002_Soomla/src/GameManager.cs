@@ -1183,7 +1183,7 @@ public class GameManager : MonoBehaviour
 				yourTeamPoints [1] += points [i];
 			
 			// Detect player who won this hand
-			if(points[i] == 0 || i == 0) // player domino count = 0, so he won, or we init with the first player in case all players have at least 1 domino in hand
+			if(players[i].dominoes_in_hand == 0 || i == 0) // player domino count = 0, so he won, or we init with the first player in case all players have at least 1 domino in hand
 			{
 				winningPlayer = i;
 			}
@@ -1205,7 +1205,7 @@ public class GameManager : MonoBehaviour
 		// Display the result and do math stuff
 		
 		// If nobody emptied their hand, the side with the smallest hand wins
-		if(points [winningPlayer] > 0)
+		if(players [winningPlayer].dominoes_in_hand > 0)
 		{
 			if(StaticData.playerCount > 2)
 			{
