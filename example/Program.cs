@@ -47,7 +47,7 @@ public static class Program
         switch (words[0])
         {
             case "press":
-                Press(words[1], words.Length > 2 ? (int)n[1] : 0);
+                Press(string.Join(" ", words, 1, words.Length - 1));
                 Engine.Frame();
                 break;
             case "tap":
@@ -95,13 +95,12 @@ public static class Program
         Input.touches = new UnityEngine.Touch[0];
     }
 
-    // The active button of that name is clicked; else the scene script's public method of that
-    // name is called, as the scene's button would. What it throws is printed, as Unity logs it.
-    static void Press(string name, int arg)
+    // The shown button of that name is clicked. What it throws is printed, as Unity logs it.
+    static void Press(string name)
     {
         try
         {
-            Click(name, arg);
+            Click(name);
         }
         catch (Exception e)
         {
@@ -109,7 +108,7 @@ public static class Program
         }
     }
 
-    static void Click(string name, int arg)
+    static void Click(string name)
     {
         foreach (GameObject root in Engine.Roots)
         {
@@ -118,18 +117,6 @@ public static class Program
                 if (button.gameObject.name == name)
                 {
                     button.onClick.Invoke();
-                    return;
-                }
-            }
-        }
-        foreach (GameObject root in Engine.Roots)
-        {
-            foreach (MonoBehaviour script in root.GetComponentsInChildren<MonoBehaviour>(false))
-            {
-                MethodInfo method = script.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.Instance);
-                if (method != null)
-                {
-                    method.Invoke(script, method.GetParameters().Length == 1 ? new object[] { arg } : new object[0]);
                     return;
                 }
             }

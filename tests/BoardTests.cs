@@ -32,7 +32,7 @@ public class BoardTests : World
     {
         UnityEngine.Random.InitState(seed);
         Program.Start();
-        Run("press OpenNewGameContainer 0", "press StartNewGame", "wait 0.6");
+        Run("press DrawMode", "press StartNewGame", "wait 0.6");
         Assert.Equal(starter, Turn);
         Assert.Equal(message, HelpText());
     }
@@ -149,7 +149,7 @@ public class BoardTests : World
         Assert.Equal(opponent.ToString(), Text("OpponentTotalCount"));
         Assert.Equal(you, StaticData.yourPoints);
 
-        Run("press ContinueBtn", "wait 2");
+        Run("press Continue", "wait 2");
         Assert.Equal("2", Text("HandCount"));
         Assert.Equal(7, Player.Count("MainPlayerHand"));
         Assert.Equal(you.ToString(), Text("YouCount"));
@@ -177,19 +177,19 @@ public class BoardTests : World
     {
         Load(0, "[[27,0]]", "[" + Id(5, 6) + "]", "[" + Id(0, 1) + "]", 0, 0, 0, "\"ratecalls\":19,");
         Player.Tap(Player.Hand(true).Single());
-        Run("wait 4", "press ContinueBtn", "wait 2");
+        Run("wait 4", "press Continue", "wait 2");
         Assert.Equal("How do you like the game?", Text("Question"));
         Assert.False(Player.Shown("RateButton"));
-        Run("press ChoseStarRating 3");
+        Run("press Star 3");
         Assert.Contains("RatingBody/Star 3 image star full", Screen());
         Assert.Contains("RatingBody/Star 4 image star empty", Screen());
-        Run("press ConfirmRating", "wait 1");
+        Run("press RateButton", "wait 1");
         Assert.DoesNotContain("OpenURL", output.ToString());
         Assert.Equal(0, PlayerPrefs.GetInt("ratecalls"));
 
         PlayerPrefs.SetInt("ratecalls", 19);
         Assert.True(Player.Game.ratingManager.ShowRating());
-        Run("wait 1", "press ChoseStarRating 5", "press ConfirmRating", "wait 1");
+        Run("wait 1", "press Star 5", "press RateButton", "wait 1");
         Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.NordaVia.Domino&showAllReviews=true", output.ToString());
         PlayerPrefs.SetInt("ratecalls", 19);
         Assert.False(Player.Game.ratingManager.ShowRating());
@@ -261,7 +261,7 @@ public class BoardTests : World
         Run("wait 5");
         Assert.Equal("You won the game!", Text("EndOfGameBody/Title"));
         Assert.False(PlayerPrefs.HasKey("savedgame_2"));
-        Run("press GoToMenuBtn", "wait 1");
+        Run("press MainMenu", "wait 1");
         Assert.False(PlayerPrefs.HasKey("savedgame_2"));
     }
 
@@ -280,7 +280,7 @@ public class BoardTests : World
     {
         UnityEngine.Random.InitState(1);
         Program.Start();
-        Run("press OpenNewGameContainer 0", "press StartNewGame", "wait 0.6");
+        Run("press DrawMode", "press StartNewGame", "wait 0.6");
         Player.Drag(Player.Hand(true)[0], 540, 1100);
         Run("wait 2");
         string before = State();
@@ -289,17 +289,17 @@ public class BoardTests : World
 
         Restart();
         Program.Start();
-        Run("press OpenNewGameContainer 0", "wait 1");
+        Run("press DrawMode", "wait 1");
         Assert.Contains("LoadSavedGameText", Screen());
         Run("press LoadSavedGame", "wait 1");
         Assert.Equal(before, State());
 
         Run("wait 2");
         before = State();
-        Run("press GoToMenuBtn", "wait 1");
+        Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
         Assert.True(Player.Shown("MenuCanvas"));
         Assert.Contains("MoPub hides banner", output.ToString());
-        Run("press OpenNewGameContainer 0", "press LoadSavedGame", "wait 1");
+        Run("press DrawMode", "press LoadSavedGame", "wait 1");
         Assert.Equal(before, State());
     }
 
@@ -307,13 +307,13 @@ public class BoardTests : World
     public void InGameSettingsDesignRestartAndMenu()
     {
         Load(0, "[[27,0]]", "[" + Id(5, 6) + "," + Id(1, 2) + "]", "[" + Id(3, 4) + "]", 0, 0, 0, "\"purchases\":\"{\\\"dominoes\\\":[\\\"1\\\"]}\",");
-        Run("press ShowSettings", "wait 1");
+        Run("press MenuButton", "wait 1");
         Assert.Equal("This game is saved automatically", Text("SavedAutomatically"));
         Player.Tap(Player.Hand(true).Single());
         Assert.Single(Laid);
-        Run("press ToggleMusic");
+        Run("press MusicToggle");
         Assert.Contains("MusicToggle image music off", Screen());
-        Run("press ShowDesignContainer", "wait 1", "press ChangeDominoes 1");
+        Run("press Design", "wait 1", "press Dominoes 1");
         string screen = Screen();
         Assert.Contains("MainPlayerHand/DominoUI image tile design 1 ", screen);
         Assert.Contains("MainPlayerHand/DominoUI/FaceUI image 5 pips (design 1)", screen);
@@ -321,14 +321,14 @@ public class BoardTests : World
         Assert.Contains("Board/Domino/Body sprite tile design 1 ", screen);
         Assert.Contains("Board/Domino/Face A sprite 6 pips (design 1)", screen);
         Assert.DoesNotContain("design 0)", screen);
-        Run("press HideDesign", "wait 1", "press HideSettings", "wait 1");
+        Run("press CloseDesign", "wait 1", "press CloseSettings", "wait 1");
         Player.Tap(Player.Hand(true).Single());
         Assert.Equal(2, Laid.Count);
 
-        Run("press RestartGame", "wait 1");
+        Run("press MenuButton", "wait 1", "press Restart", "wait 1");
         Assert.False(PlayerPrefs.HasKey("savedgame_0"));
         Assert.Equal(7, Player.Count("MainPlayerHand"));
-        Run("press GoToMenuBtn", "wait 1");
+        Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
         Assert.True(Player.Shown("MenuCanvas"));
     }
 }

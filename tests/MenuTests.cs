@@ -16,7 +16,7 @@ public class MenuTests : World
         Culture("de-DE");
         Prefs("{\"stars\":3,\"bgIdx\":2,\"dominoIdx\":1,\"purchases\":\"{\\\"backgrounds\\\":[\\\"2\\\"],\\\"dominoes\\\":[\\\"1\\\"]}\"}");
         Program.Start();
-        Run("wait 1", "press ShowDesignContainer", "wait 1");
+        Run("wait 1", "press DesignButton", "wait 1");
         string screen = Screen();
         Assert.Contains("MenuCanvas/Background image background 2 ", screen);
         Assert.Contains("DrawModeText text \"Draw Domino\"", screen);
@@ -32,7 +32,7 @@ public class MenuTests : World
     {
         Prefs("{\"savedgame_0\":\"{\\\"started\\\":\\\"" + Ago(TimeSpan.FromMinutes(90)) + "\\\",\\\"handcount\\\":\\\"3\\\",\\\"you\\\":\\\"20\\\",\\\"opponent\\\":\\\"35\\\"}\"}");
         Program.Start();
-        Run("press OpenNewGameContainer 0", "wait 1");
+        Run("press DrawMode", "wait 1");
         string screen = Screen();
         Assert.Contains("Title text \"Draw Dominoes\"", screen);
         Assert.Contains("BoneyardRule text \"Boneyard: if you are stuck", screen);
@@ -40,7 +40,7 @@ public class MenuTests : World
         Assert.Contains("Started text \"Started 2 hours ago\"", screen);
         Assert.Contains("LoadSavedGameText text \"Load saved game\"", screen);
 
-        Run("press HideNewGameContainer", "wait 1", "press OpenNewGameContainer 1", "wait 1");
+        Run("press CloseNewGame", "wait 1", "press BlockMode", "wait 1");
         screen = Screen();
         Assert.Contains("Title text \"Block Dominoes\"", screen);
         Assert.Contains("BoneyardRule text \"No boneyard", screen);
@@ -56,7 +56,7 @@ public class MenuTests : World
     {
         Prefs("{\"savedgame_2\":\"{\\\"started\\\":\\\"" + Ago(TimeSpan.FromMinutes(minutes) - TimeSpan.FromSeconds(30)) + "\\\"}\"}");
         Program.Start();
-        Run("press OpenNewGameContainer 2", "wait 1");
+        Run("press AllFivesMode", "wait 1");
         Assert.Contains("Started text \"" + expected + "\"", Screen());
     }
 
@@ -65,7 +65,7 @@ public class MenuTests : World
     {
         Prefs("{\"savedgame_0\":\"{\\\"started\\\":\\\"yesterday\\\"}\"}");
         Program.Start();
-        Run("press OpenNewGameContainer 0", "wait 1");
+        Run("press DrawMode", "wait 1");
         Assert.DoesNotContain("LoadSavedGame", Screen());
     }
 
@@ -74,7 +74,7 @@ public class MenuTests : World
     {
         Prefs("{\"savedgame_0\":\"{\\\"handcount\\\":\\\"3\\\"}\"}");
         Program.Start();
-        Run("press OpenNewGameContainer 0", "wait 1", "press StartNewGame", "wait 1");
+        Run("press DrawMode", "wait 1", "press StartNewGame", "wait 1");
         Assert.NotNull(Player.Game);
         Assert.Equal(7, Player.Count("MainPlayerHand"));
         Assert.Equal(7 - Player.BoardTiles(), Player.Count("TopOpponentHand"));
@@ -87,7 +87,7 @@ public class MenuTests : World
     {
         Prefs("{\"savedgame_0\":\"{\\\"started\\\":\\\"" + Ago(TimeSpan.FromMinutes(3)) + "\\\",\\\"laid\\\":[[\\\"27\\\",\\\"0\\\"]],\\\"players\\\":[{\\\"ids\\\":[\\\"6\\\",\\\"12\\\"]},{\\\"ids\\\":[\\\"26\\\"]}],\\\"handcount\\\":\\\"2\\\",\\\"you\\\":\\\"10\\\",\\\"opponent\\\":\\\"5\\\",\\\"playercount\\\":\\\"2\\\",\\\"turn\\\":\\\"0\\\"}\"}");
         Program.Start();
-        Run("press OpenNewGameContainer 0", "wait 1", "press LoadSavedGame", "wait 2");
+        Run("press DrawMode", "wait 1", "press LoadSavedGame", "wait 2");
         string screen = Screen();
         Assert.Equal(1, Player.BoardTiles());
         Assert.Contains("Board/Domino/Face A sprite 6 pips (design 0)", screen);
@@ -103,18 +103,18 @@ public class MenuTests : World
     public void SoundAndMusicOffAreKeptForTheNextStart()
     {
         Program.Start();
-        Run("wait 1", "press ShowSettings", "wait 1", "press ToggleSound", "press ToggleMusic");
+        Run("wait 1", "press SettingsButton", "wait 1", "press SoundToggle", "press MusicToggle");
         Assert.Contains("Audio MusicManager stops", output.ToString());
 
         Restart();
         output.GetStringBuilder().Clear();
         Program.Start();
-        Run("wait 1", "press ShowSettings", "wait 1");
+        Run("wait 1", "press SettingsButton", "wait 1");
         Assert.DoesNotContain("Audio", output.ToString());
         Assert.Contains("SoundToggle image sound off", Screen());
         Assert.Contains("MusicToggle image music off", Screen());
 
-        Run("press ToggleMusic", "press ToggleSound");
+        Run("press MusicToggle", "press SoundToggle");
         Assert.Contains("Audio MusicManager plays music", output.ToString());
         Assert.Contains("Audio SoundManager plays click", output.ToString());
     }
@@ -124,26 +124,29 @@ public class MenuTests : World
     {
         Prefs("{\"stars\":3}");
         Program.Start();
-        Run("wait 1", "press ShowDesignContainer", "wait 1", "press ChangeBackground 5");
+        Run("wait 1", "press DesignButton", "wait 1", "press Background 5");
         string screen = Screen();
         Assert.Contains("MessageGroup/Message text \"Not enough stars\"", screen);
-        Assert.DoesNotContain("PriceGroup", screen);
+        Assert.DoesNotContain("UnlockButton", screen);
+        Run("press UnlockButton");
+        Assert.Contains("nothing to press: UnlockButton", output.ToString());
+        Assert.DoesNotContain(5, StaticData.bgAvailables);
 
-        Run("press HideUnlockContainer", "press ChangeBackground 2");
-        Assert.Contains("PriceGroup/Price text \"2\"", Screen());
-        Run("press UnlockItem");
+        Run("press CloseUnlock", "press Background 2");
+        Assert.Contains("UnlockButton/Price text \"2\"", Screen());
+        Run("press UnlockButton");
         screen = Screen();
         Assert.Contains("MenuCanvas/Background image background 2 ", screen);
         Assert.Contains("StarCount text \"1\"", screen);
         Assert.DoesNotContain("Unlock", screen);
 
-        Run("press ChangeBackground 0", "press ChangeDominoes 2");
+        Run("press Background 0", "press Dominoes 2");
         Assert.Contains("MenuCanvas/Background image background 0 ", Screen());
         Assert.Contains("Message text \"Not enough stars\"", Screen());
 
         Restart();
         Program.Start();
-        Run("wait 1", "press ShowDesignContainer", "wait 1", "press ChangeBackground 2");
+        Run("wait 1", "press DesignButton", "wait 1", "press Background 2");
         Assert.Contains("MenuCanvas/Background image background 2 ", Screen());
         Assert.DoesNotContain("BackgroundPrices/Price 2 ", Screen());
         Assert.Equal(1, PlayerPrefs.GetInt("stars"));

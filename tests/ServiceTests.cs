@@ -32,7 +32,7 @@ public class ServiceTests : World
 
     static void NewGame(int mode = 0)
     {
-        Run("press OpenNewGameContainer " + mode, "press StartNewGame", "wait 1");
+        Run("press " + Modes[mode], "press StartNewGame", "wait 1");
     }
 
     [Fact]
@@ -100,7 +100,7 @@ public class ServiceTests : World
             NewGame();
             Run("wait 20");
             Assert.Empty(server.tokens);
-            Run("press GoToMenuBtn", "wait 1");
+            Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
             NewGame();
             Assert.NotNull(server.tokens["1"]);
             Assert.Contains("/audience/fcm.php?t=" + server.tokens["1"] + "&tz=", output.ToString());
@@ -158,7 +158,7 @@ public class ServiceTests : World
         Prefs("{\"install_date\":\"" + DateTime.UtcNow.AddDays(-5).ToString("yyyy-MM-dd") + "\"}");
         Program.Start();
         NewGame();
-        Run("press GoToMenuBtn", "wait 1");
+        Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
         NewGame();
         string log = output.ToString();
         Assert.Equal(1, Count(log, "Firebase event D3 reached=0"));
@@ -208,7 +208,7 @@ public class ServiceTests : World
         Assert.Contains("MoPub initializes", log);
         Assert.DoesNotContain("interstitial", log);
         Assert.Contains("MoPub requests banner", log);
-        Run("press GoToMenuBtn", "wait 1");
+        Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
         Assert.Contains("MoPub hides banner", output.ToString());
 
         Restart();
@@ -220,12 +220,12 @@ public class ServiceTests : World
         Assert.Equal(1, Count(output.ToString(), "MoPub shows interstitial YOUR_MOPUB_PHONE_START_INTERSTITIAL_AD_UNIT_ID"));
         Assert.Contains("MoPub requests interstitial YOUR_MOPUB_PHONE_END_GAME_INTERSTITIAL_AD_UNIT_ID", output.ToString());
         Assert.DoesNotContain("AppLovin SDK", output.ToString());
-        Run("press GoToMenuBtn", "wait 1");
+        Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
         NewGame();
         Assert.Equal(1, Count(output.ToString(), "MoPub shows interstitial"));
         Assert.Contains("AppLovin SDK initialized", output.ToString());
 
-        Run("press RestartGame", "wait 1");
+        Run("press MenuButton", "wait 1", "press Restart", "wait 1");
         AdManager.instance.ShowEndGameInterstitial();
         Assert.DoesNotContain("shows interstitial YOUR_MOPUB_PHONE_END_GAME", output.ToString());
         Run("wait 120");
@@ -247,11 +247,11 @@ public class ServiceTests : World
         Run("wait 1.1");
         Assert.Contains("Audio MusicManager plays music " + (clip + 1) % 3, output.ToString());
 
-        Run("press ShowSettings", "wait 1", "press ToggleMusic");
+        Run("press SettingsButton", "wait 1", "press MusicToggle");
         Assert.Contains("Audio MusicManager stops", output.ToString());
         Run("wait 200");
         Assert.Equal(2, Count(output.ToString(), "Audio MusicManager plays"));
-        Run("press ToggleMusic");
+        Run("press MusicToggle");
         Assert.Contains("Audio MusicManager plays music " + (clip + 2) % 3, output.ToString());
     }
 
@@ -259,14 +259,14 @@ public class ServiceTests : World
     public void SoundsTakeThreeSourcesInTurnAndAreSilentWhenOff()
     {
         Program.Start();
-        Run("wait 1", "press ShowSettings", "wait 1", "press HideSettings", "wait 1", "press ShowDesignContainer", "wait 1", "press ChangeBackground 1");
+        Run("wait 1", "press SettingsButton", "wait 1", "press CloseSettings", "wait 1", "press DesignButton", "wait 1", "press Background 1");
         SoundManager sm = Engine.Roots.Select(r => r.GetComponent<SoundManager>()).First(s => s != null);
         AudioSource[] sources = Private<AudioSource[]>(sm, "AS");
         Assert.Equal(new[] { "cash", "click", "click" }, sources.Select(s => s.clip.name));
 
-        Run("press HideUnlockContainer", "press HideDesign", "wait 1", "press ShowSettings", "wait 1", "press ToggleSound");
+        Run("press CloseUnlock", "press CloseDesign", "wait 1", "press SettingsButton", "wait 1", "press SoundToggle");
         output.GetStringBuilder().Clear();
-        Run("press HideSettings", "wait 1", "press OpenNewGameContainer 1");
+        Run("press CloseSettings", "wait 1", "press BlockMode");
         Assert.DoesNotContain("Audio SoundManager", output.ToString());
     }
 

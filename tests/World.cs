@@ -89,6 +89,9 @@ public abstract class World : IDisposable
         return 7 * a - a * (a - 1) / 2 + b - a;
     }
 
+    // The menu's buttons for modes 0, 1 and 2.
+    protected static readonly string[] Modes = { "DrawMode", "BlockMode", "AllFivesMode" };
+
     // Starts the program with a saved game of this mode (laid tiles as [[id, connected id], ...])
     // and loads it from the menu's new-game panel.
     protected void Load(int mode, string laid, string mine, string theirs, int turn = 0, int you = 0, int opponent = 0, string extraPrefs = "")
@@ -97,7 +100,7 @@ public abstract class World : IDisposable
             + "}],\"handcount\":\"1\",\"you\":\"" + you + "\",\"opponent\":\"" + opponent + "\",\"playercount\":\"2\",\"turn\":\"" + turn + "\"}";
         Prefs("{" + extraPrefs + "\"savedgame_" + mode + "\":" + System.Text.Json.JsonSerializer.Serialize(save) + "}");
         Program.Start();
-        Run("press OpenNewGameContainer " + mode, "press LoadSavedGame", "wait 0.6");
+        Run("press " + Modes[mode], "press LoadSavedGame", "wait 0.6");
     }
 
     protected static T Private<T>(object target, string field)
