@@ -98,25 +98,20 @@ public static class Program
     // The shown button of that name is clicked. What it throws is printed, as Unity logs it.
     static void Press(string name)
     {
-        try
-        {
-            Click(name);
-        }
-        catch (Exception e)
-        {
-            Console.WriteLine(e is TargetInvocationException ? e.InnerException : e);
-        }
-    }
-
-    static void Click(string name)
-    {
         foreach (GameObject root in Engine.Roots)
         {
             foreach (Button button in root.GetComponentsInChildren<Button>(false))
             {
                 if (button.gameObject.name == name)
                 {
-                    button.onClick.Invoke();
+                    try
+                    {
+                        button.onClick.Invoke();
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine(e is TargetInvocationException ? e.InnerException : e);
+                    }
                     return;
                 }
             }

@@ -89,29 +89,33 @@ public class BoardTests : World
     }
 
     [Fact]
-    public void StuckPlayerPassesInBlockAndWithAnEmptyBoneyard()
+    public void StuckPlayerPassesInBlockAndOnceTheBoneyardIsDry()
     {
         Load(1, "[[27,0]]", "[" + Id(0, 0) + "]", "[" + Id(2, 6) + "," + Id(1, 1) + "]");
         Assert.Equal("No more moves.\nYou have to pass", HelpText());
         Run("wait 2.5");
         Assert.Equal(2, Laid.Count);
 
+        // Draw: the opponent holds every other 6, so no boneyard tile fits the double.
         Restart();
-        string mine = "[" + string.Join(",", Enumerable.Range(0, 27).Where(id => id != Id(0, 6) && id != Id(1, 6) && id != Id(2, 6) && id != Id(3, 6) && id != Id(4, 6) && id != Id(5, 6)).Take(13)) + "]";
-        string theirs = "[" + string.Join(",", Enumerable.Range(0, 27).Except(System.Text.Json.JsonSerializer.Deserialize<int[]>(mine))) + "]";
-        Load(0, "[[27,0]]", mine, theirs);
-        Assert.Equal("No more moves.\nYou have to pass", HelpText());
-        Assert.Equal(0, Player.Count("Boneyard"));
+        Load(0, "[[27,0]]", "[" + Id(0, 0) + "," + Id(1, 1) + "]", "[" + string.Join(",", Enumerable.Range(0, 6).Select(a => Id(a, 6))) + "]");
+        Run("wait 1.5");
+        while (Player.Boneyard().Count > 0)
+        {
+            Player.Tap(Player.Boneyard()[0]);
+        }
+        Assert.Equal(21, Player.Count("MainPlayerHand"));
+        Assert.True(WaitFor("No more moves.\nYou have to pass"));
         Run("wait 2.5");
         Assert.Equal(2, Laid.Count);
     }
 
     [Theory]
-    [InlineData(0, "[26]", "Your opponent is stuck and must draw from the boneyard", 2)]
+    [InlineData(0, "[1]", "Your opponent is stuck and must draw from the boneyard", 2)]
     [InlineData(1, "[0]", "Your opponent has to pass", 1)]
     public void OpponentDrawsOrPassesWhenStuck(int mode, string theirs, string message, int laid)
     {
-        Load(mode, "[[27,0]]", "[" + Id(1, 6) + "]", theirs.Replace("26", Id(0, 1).ToString()), 1);
+        Load(mode, "[[27,0]]", "[" + Id(1, 6) + "]", theirs, 1);
         Assert.True(WaitFor(message));
         Run("wait 30");
         Assert.Equal(laid, Laid.Count);

@@ -30,11 +30,11 @@ public class LanguageTests : World
     }
 
     [Fact]
-    public void ArabicPlaceholderKeepsItsDigitsLeftToRight()
+    public void ArabicPlaceholderIsReplacedBeforeReshaping()
     {
         Start("ar-EG");
-        string text = Language.instance.Get(55, "10", "15");
-        Assert.EndsWith("15", text);
+        string text = Language.instance.Get(55, "10", "\u0644\u0627");
+        Assert.DoesNotContain("10", text);
         Assert.DoesNotContain("\u0644", text, System.StringComparison.Ordinal);
     }
 

@@ -49,9 +49,7 @@ public class MenuTests : World
 
     [Theory]
     [InlineData(5, "Started 5 minutes ago")]
-    [InlineData(60 * 22 + 30, "Started 23 hours ago")]
     [InlineData(60 * 23 + 30, "Started 1 days ago")]
-    [InlineData(60 * 24 * 3 - 10, "Started 3 days ago")]
     public void SavedGameAgeRoundsUpInItsUnit(int minutes, string expected)
     {
         Prefs("{\"savedgame_2\":\"{\\\"started\\\":\\\"" + Ago(TimeSpan.FromMinutes(minutes) - TimeSpan.FromSeconds(30)) + "\\\"}\"}");

@@ -64,23 +64,4 @@ public static class Player
     {
         Program.Run("drag " + At(c) + " " + x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + y.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
-
-    // Plays until the hand ends: a white tile dragged onto the board, else a boneyard tile drawn.
-    public static void PlayHand(int limit = 200)
-    {
-        for (int i = 0; i < limit && !Shown("EndOfHand") && !Shown("EndOfGameBody"); i++)
-        {
-            List<DominoManagerUI> boneyard = Boneyard();
-            List<DominoManagerUI> playable = Hand(true);
-            if (boneyard.Count > 0)
-            {
-                Tap(boneyard[0]);
-            }
-            else if (playable.Count > 0)
-            {
-                Drag(playable[0], 540, 1100);
-            }
-            Program.Run("wait 1");
-        }
-    }
 }

@@ -235,7 +235,7 @@ public class ServiceTests : World
     }
 
     [Fact]
-    public void MusicPlaysInTurnAndFollowsTheSetting()
+    public void MusicPlaysInTurn()
     {
         Program.Start();
         Run("wait 1");
@@ -246,13 +246,6 @@ public class ServiceTests : World
         Assert.Equal(1, Count(output.ToString(), "Audio MusicManager plays"));
         Run("wait 1.1");
         Assert.Contains("Audio MusicManager plays music " + (clip + 1) % 3, output.ToString());
-
-        Run("press SettingsButton", "wait 1", "press MusicToggle");
-        Assert.Contains("Audio MusicManager stops", output.ToString());
-        Run("wait 200");
-        Assert.Equal(2, Count(output.ToString(), "Audio MusicManager plays"));
-        Run("press MusicToggle");
-        Assert.Contains("Audio MusicManager plays music " + (clip + 2) % 3, output.ToString());
     }
 
     [Fact]

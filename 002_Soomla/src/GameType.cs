@@ -1,6 +1,7 @@
 /// <summary>
-/// The game modes, numbered as the menu's mode buttons: Traditional draws from a boneyard, Block
-/// has none, All Fives scores the open ends.
+/// The game modes, numbered as MenuManager.OpenNewGameContainer's argument (the menu's mode buttons
+/// stand in another order): Traditional draws from a boneyard, Block has none, All Fives scores the
+/// open ends.
 /// </summary>
 public enum GameType
 {

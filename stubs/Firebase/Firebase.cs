@@ -4,13 +4,6 @@
 using System;
 using UnityEngine;
 
-namespace Firebase
-{
-    class Namespace
-    {
-    }
-}
-
 namespace Firebase.Analytics
 {
     public static class FirebaseAnalytics

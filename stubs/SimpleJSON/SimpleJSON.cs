@@ -74,7 +74,6 @@ namespace SimpleJSON
         public virtual string Value
         {
             get { return ""; }
-            set { }
         }
 
         public virtual int Count
@@ -237,7 +236,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return data; }
-            set { data = value; }
         }
 
         internal override void Write(StringBuilder sb)

@@ -16,13 +16,12 @@ namespace UnityEngine
         public static float dpi = 420;
     }
 
+    // The languages the scripts compare; any other is Unknown.
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
-        Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian,
-        Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
-        Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
-        ChineseTraditional, Unknown
+        Arabic, Bulgarian, Chinese, Czech, Dutch, French, German, Greek, Hebrew, Hungarian, Indonesian, Italian,
+        Japanese, Korean, Polish, Portuguese, Romanian, Russian, SerboCroatian, Spanish, Thai, Turkish, Vietnamese,
+        ChineseSimplified, ChineseTraditional, Unknown
     }
 
     public static class Application
@@ -30,7 +29,7 @@ namespace UnityEngine
         public static string identifier = "com.studio.domino";
         public static string version = "1.0";
 
-        const string Languages = "af:Afrikaans ar:Arabic eu:Basque be:Belarusian bg:Bulgarian ca:Catalan cs:Czech da:Danish nl:Dutch en:English et:Estonian fo:Faroese fi:Finnish fr:French de:German el:Greek he:Hebrew hu:Hungarian is:Icelandic id:Indonesian it:Italian ja:Japanese ko:Korean lv:Latvian lt:Lithuanian nb:Norwegian nn:Norwegian no:Norwegian pl:Polish pt:Portuguese ro:Romanian ru:Russian sr:SerboCroatian hr:SerboCroatian bs:SerboCroatian sk:Slovak sl:Slovenian es:Spanish sv:Swedish th:Thai tr:Turkish uk:Ukrainian vi:Vietnamese";
+        const string Languages = "ar:Arabic bg:Bulgarian cs:Czech nl:Dutch fr:French de:German el:Greek he:Hebrew hu:Hungarian id:Indonesian it:Italian ja:Japanese ko:Korean pl:Polish pt:Portuguese ro:Romanian ru:Russian sr:SerboCroatian hr:SerboCroatian bs:SerboCroatian es:Spanish th:Thai tr:Turkish vi:Vietnamese";
 
         public static SystemLanguage systemLanguage
         {
@@ -84,7 +83,7 @@ namespace UnityEngine
 
     public enum TouchPhase
     {
-        Began, Moved, Stationary, Ended
+        Began, Moved, Ended
     }
 
     public struct Touch

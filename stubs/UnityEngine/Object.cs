@@ -151,11 +151,6 @@ namespace UnityEngine
             Engine.roots.Add(this);
         }
 
-        public bool activeSelf
-        {
-            get { return active; }
-        }
-
         public bool activeInHierarchy
         {
             get { return active && !destroyed && (transform.parentTransform == null || transform.parentTransform.gameObject.activeInHierarchy); }
@@ -366,10 +361,6 @@ namespace UnityEngine
             if (waitFor is WWW www)
             {
                 return www.isDone;
-            }
-            if (waitFor is Coroutine inner)
-            {
-                return inner.done;
             }
             return Engine.frameCount > yieldFrame;
         }

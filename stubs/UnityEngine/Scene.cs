@@ -36,18 +36,18 @@ namespace UnityEngine
         {
             Vector3 eye = transform.position;
             Vector3 origin = new Vector3(eye.x + (pos.x / Screen.width - 0.5f) * 2 * halfWidth, eye.y, eye.z + (pos.y / Screen.height - 0.5f) * 2 * orthographicSize);
-            return new Ray(origin, new Vector3(0, -1, 0));
+            return new Ray(origin);
         }
     }
 
+    // A ray straight down from the camera's plane.
     public struct Ray
     {
-        public Vector3 origin, direction;
+        public Vector3 origin;
 
-        public Ray(Vector3 origin, Vector3 direction)
+        public Ray(Vector3 origin)
         {
             this.origin = origin;
-            this.direction = direction;
         }
     }
 

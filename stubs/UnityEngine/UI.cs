@@ -74,7 +74,6 @@ namespace UnityEngine.UI
     {
         public string text = "";
         public Font font;
-        public Color color = Color.white;
 
         string[] lines
         {
