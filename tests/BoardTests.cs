@@ -300,7 +300,7 @@ public class BoardTests : World
 
         Run("wait 2");
         before = State();
-        Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
+        ToMenu();
         Assert.True(Player.Shown("MenuCanvas"));
         Assert.Contains("MoPub hides banner", output.ToString());
         Run("press DrawMode", "press LoadSavedGame", "wait 1");
@@ -332,7 +332,7 @@ public class BoardTests : World
         Run("press MenuButton", "wait 1", "press Restart", "wait 1");
         Assert.False(PlayerPrefs.HasKey("savedgame_0"));
         Assert.Equal(7, Player.Count("MainPlayerHand"));
-        Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
+        ToMenu();
         Assert.True(Player.Shown("MenuCanvas"));
     }
 }

@@ -100,7 +100,7 @@ public class ServiceTests : World
             NewGame();
             Run("wait 20");
             Assert.Empty(server.tokens);
-            Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
+            ToMenu();
             NewGame();
             Assert.NotNull(server.tokens["1"]);
             Assert.Contains("/audience/fcm.php?t=" + server.tokens["1"] + "&tz=", output.ToString());
@@ -158,7 +158,7 @@ public class ServiceTests : World
         Prefs("{\"install_date\":\"" + DateTime.UtcNow.AddDays(-5).ToString("yyyy-MM-dd") + "\"}");
         Program.Start();
         NewGame();
-        Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
+        ToMenu();
         NewGame();
         string log = output.ToString();
         Assert.Equal(1, Count(log, "Firebase event D3 reached=0"));
@@ -208,7 +208,7 @@ public class ServiceTests : World
         Assert.Contains("MoPub initializes", log);
         Assert.DoesNotContain("interstitial", log);
         Assert.Contains("MoPub requests banner", log);
-        Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
+        ToMenu();
         Assert.Contains("MoPub hides banner", output.ToString());
 
         Restart();
@@ -220,7 +220,7 @@ public class ServiceTests : World
         Assert.Equal(1, Count(output.ToString(), "MoPub shows interstitial YOUR_MOPUB_PHONE_START_INTERSTITIAL_AD_UNIT_ID"));
         Assert.Contains("MoPub requests interstitial YOUR_MOPUB_PHONE_END_GAME_INTERSTITIAL_AD_UNIT_ID", output.ToString());
         Assert.DoesNotContain("AppLovin SDK", output.ToString());
-        Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
+        ToMenu();
         NewGame();
         Assert.Equal(1, Count(output.ToString(), "MoPub shows interstitial"));
         Assert.Contains("AppLovin SDK initialized", output.ToString());

@@ -73,6 +73,12 @@ public abstract class World : IDisposable
         }
     }
 
+    // Leaves the board for the menu, through the settings' Main Menu button.
+    protected static void ToMenu()
+    {
+        Run("press MenuButton", "wait 1", "press MainMenu", "wait 1");
+    }
+
     protected static string Screen()
     {
         return Program.Screenshot();
