@@ -202,9 +202,9 @@ public class BoardTests : World
     [Fact]
     public void AllFivesScoresAMultipleOfFiveAndPreviewsIt()
     {
-        Load(2, "[[" + Id(5, 5) + ",0]]", "[" + Id(0, 5) + "," + Id(1, 1) + "]", "[" + Id(2, 3) + "]");
+        Load(2, "[[" + Id(5, 5) + ",0]]", "[" + Id(0, 5) + "," + Id(1, 5) + "]", "[" + Id(2, 3) + "]");
         Assert.StartsWith("The Spinner has been posed.", HelpText());
-        DominoManagerUI tile = Player.Hand(true).Single();
+        DominoManagerUI tile = Player.Hand(true).First(d => d.domino_id == Id(0, 5));
         Input.touches = new[] { new UnityEngine.Touch { phase = TouchPhase.Began, position = tile.transform.position } };
         Engine.Frame();
         Assert.Contains("AllFivesPreviews/Preview 0/Points text \"10\"", Screen());
@@ -214,10 +214,22 @@ public class BoardTests : World
         Engine.Frame();
         Input.touches = new UnityEngine.Touch[0];
         Assert.DoesNotContain("AllFivesPreviews/Preview", Screen());
+        // The other tile can't be laid while the points are shown.
+        Player.Drag(Player.Hand().Single(), 540, 1100);
+        Assert.Equal(2, Player.BoardTiles());
         Assert.True(WaitFor("10 is a multiple of 5.\nYou score!"));
         Run("wait 3");
         Assert.Equal("10", Text("YouCount"));
         Assert.Equal(10, StaticData.yourPoints);
+    }
+
+    [Fact]
+    public void AllFivesPreviewOntoALoneTileCountsItsFreeHalf()
+    {
+        Load(2, "[[" + Id(1, 3) + ",0]]", "[" + Id(3, 4) + "," + Id(6, 6) + "]", "[" + Id(2, 2) + "]");
+        Input.touches = new[] { new UnityEngine.Touch { phase = TouchPhase.Began, position = Player.Hand(true).Single().transform.position } };
+        Engine.Frame();
+        Assert.Contains("AllFivesPreviews/Preview 0/Points text \"5\"", Screen());
     }
 
     [Fact]
@@ -260,13 +272,29 @@ public class BoardTests : World
     [Fact]
     public void AllFivesGameWonMidHandStaysEnded()
     {
-        Load(2, "[[" + Id(5, 5) + ",0]]", "[" + Id(0, 5) + "," + Id(1, 1) + "]", "[" + Id(2, 3) + "]", 0, 145);
-        Player.Drag(Player.Hand(true).Single(), 540, 1100);
+        Load(2, "[[" + Id(5, 5) + ",0]]", "[" + Id(0, 5) + "," + Id(1, 5) + "]", "[" + Id(2, 3) + "]", 0, 145);
+        Player.Drag(Player.Hand(true).First(d => d.domino_id == Id(0, 5)), 540, 1100);
         Run("wait 5");
         Assert.Equal("You won the game!", Text("EndOfGameBody/Title"));
+        Player.Drag(Player.Hand().Single(), 540, 1100);
+        Assert.Equal(2, Player.BoardTiles());
         Assert.False(PlayerPrefs.HasKey("savedgame_2"));
         Run("press MainMenu", "wait 1");
         Assert.False(PlayerPrefs.HasKey("savedgame_2"));
+    }
+
+    [Fact]
+    public void FourPlayerGameKeepsTheBoardInView()
+    {
+        string save = "{\"started\":\"" + System.DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") + "\",\"laid\":[[\"" + Id(3, 4) + "\",\"0\"]],\"players\":[{\"ids\":[\"" + Id(4, 5)
+            + "\"]},{\"ids\":[\"" + Id(1, 1) + "\"]},{\"ids\":[\"" + Id(2, 2) + "\"]},{\"ids\":[\"" + Id(6, 6) + "\"]}],\"handcount\":\"1\",\"you\":\"0\",\"opponent\":\"0\",\"playercount\":\"4\",\"turn\":\"0\"}";
+        Prefs("{\"savedgame_0\":" + System.Text.Json.JsonSerializer.Serialize(save) + "}");
+        Program.Start();
+        Run("press DrawMode", "press LoadSavedGame", "wait 0.6");
+        // Loaded again, the board scene starts with the four players.
+        ToMenu();
+        Run("press DrawMode", "press LoadSavedGame", "wait 2");
+        Assert.InRange(Camera.main.orthographicSize, 10, 20);
     }
 
     static string State()

@@ -41,8 +41,8 @@ public class AdManager : MonoBehaviour {
         }
 
         // A logical width of at least 720 density-independent pixels counts as a tablet; at 320
-        // dpi, a 1440 px wide screen gives 1440 / 2 = 720.
-        isTablet = (Screen.width / (Screen.dpi / 160f) >= 720);
+        // dpi, a 1440 px wide screen gives 1440 / 2 = 720. An unknown dpi (0) counts as a phone.
+        isTablet = (Screen.dpi > 0 && Screen.width / (Screen.dpi / 160f) >= 720);
 
         DontDestroyOnLoad(gameObject);
     }

@@ -109,7 +109,7 @@ public class Analytics : MonoBehaviour {
                 delegate (string advertisingId, bool trackingEnabled, string error)
                 {
                     idfa = advertisingId;
-                    idfa_limitad = trackingEnabled;
+                    idfa_limitad = !trackingEnabled;
 
                     RegisterUser();
                 }

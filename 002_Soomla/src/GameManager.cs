@@ -256,11 +256,12 @@ public class GameManager : MonoBehaviour
 		// padding.
 		paddingDownUI = mainPlayerHandParent.GetComponent<RectTransform>().sizeDelta.y;
 		
+		// The board spans from the top of the hand area to the top opponent's row.
+		boardHeightUI = screenSizeUI.y - paddingDownUI - Mathf.Abs(topOpponentHand.parent.GetComponent<RectTransform>().anchoredPosition.y - 0);
 		if(StaticData.playerCount == 2)
 		{
-			// In a two-player game the board spans from the top of the hand area to the top
-			// opponent's row. Its centre offset feeds the camera's vertical shift in AdjustCamera.
-			boardHeightUI = screenSizeUI.y - paddingDownUI - Mathf.Abs(topOpponentHand.parent.GetComponent<RectTransform>().anchoredPosition.y - 0);
+			// In a two-player game the board takes the whole width. Its centre offset feeds the
+			// camera's vertical shift in AdjustCamera.
 			boardRatio = screenSizeUI.x / boardHeightUI;
 			centerBoardFromCenterScreenUI = paddingDownUI + boardHeightUI / 2 - screenSizeUI.y / 2;
 		}
@@ -920,9 +921,11 @@ public class GameManager : MonoBehaviour
 					if(StaticData.gameType == (int) GameType.AllFives)
 					{
 						// In All Fives, a scoring move shows the points animation before the turn
-						// passes. The coroutine then calls NextTurn.
+						// passes. The coroutine then calls NextTurn, and until then no tile can be
+						// picked up.
 						if (CalculateAllFivesPoints()>0)
 						{
+							possibleMoves.Clear();
 							StartCoroutine (DisplayAllFivePoints ());
 						}
 						else
@@ -998,8 +1001,10 @@ public class GameManager : MonoBehaviour
 						{
 							int matchingValue = dominoManagers[tmp_id].values[0];
 							// The end of the target that is still free is the value the new tile
-							// must match.
-							if(dominoManagers[tmp_id].connected_dominoes.ContainsValue(dominoManagers[tmp_id].values[0]))
+							// must match. A lone target has two, and the tile links to the first
+							// one it holds.
+							if(dominoManagers[tmp_id].connected_dominoes.ContainsValue(dominoManagers[tmp_id].values[0])
+								|| (dominoManagers[touchedDM.domino_id].values[0] != matchingValue && dominoManagers[touchedDM.domino_id].values[1] != matchingValue))
 								matchingValue = dominoManagers[tmp_id].values[1];
 
 							if(dominoManagers[touchedDM.domino_id].values[0] == matchingValue)
@@ -2111,6 +2116,15 @@ public class GameManager : MonoBehaviour
 			{
 				// First domino
 				points = tmpDManager.values[0] + tmpDManager.values[1];
+				// A preview onto a lone non-double keeps only the half that the new tile leaves
+				// free.
+				if(estimation && !tmpDManager.isDouble())
+				{
+					if(dominoManagers[touchedDM.domino_id].values[0] == tmpDManager.values[0] || dominoManagers[touchedDM.domino_id].values[1] == tmpDManager.values[0])
+						points -= tmpDManager.values[0];
+					else
+						points -= tmpDManager.values[1];
+				}
 				allFivesEndsToAnimate.Add(tmpDManager.trans);
 				break;
 			}
