@@ -286,11 +286,7 @@ public class BoardTests : World
     [Fact]
     public void FourPlayerGameKeepsTheBoardInView()
     {
-        string save = "{\"started\":\"" + System.DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") + "\",\"laid\":[[\"" + Id(3, 4) + "\",\"0\"]],\"players\":[{\"ids\":[\"" + Id(4, 5)
-            + "\"]},{\"ids\":[\"" + Id(1, 1) + "\"]},{\"ids\":[\"" + Id(2, 2) + "\"]},{\"ids\":[\"" + Id(6, 6) + "\"]}],\"handcount\":\"1\",\"you\":\"0\",\"opponent\":\"0\",\"playercount\":\"4\",\"turn\":\"0\"}";
-        Prefs("{\"savedgame_0\":" + System.Text.Json.JsonSerializer.Serialize(save) + "}");
-        Program.Start();
-        Run("press DrawMode", "press LoadSavedGame", "wait 0.6");
+        Load(0, "[[" + Id(3, 4) + ",0]]", "[" + Id(4, 5) + "]", "[" + Id(1, 1) + "]", 0, 0, 0, "", "[" + Id(2, 2) + "]", "[" + Id(6, 6) + "]");
         // Loaded again, the board scene starts with the four players.
         ToMenu();
         Run("press DrawMode", "press LoadSavedGame", "wait 2");

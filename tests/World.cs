@@ -99,11 +99,12 @@ public abstract class World : IDisposable
     protected static readonly string[] Modes = { "DrawMode", "BlockMode", "AllFivesMode" };
 
     // Starts the program with a saved game of this mode (laid tiles as [[id, connected id], ...])
-    // and loads it from the menu's new-game panel.
-    protected void Load(int mode, string laid, string mine, string theirs, int turn = 0, int you = 0, int opponent = 0, string extraPrefs = "")
+    // and loads it from the menu's new-game panel. Hands of further players make a team game.
+    protected void Load(int mode, string laid, string mine, string theirs, int turn = 0, int you = 0, int opponent = 0, string extraPrefs = "", params string[] others)
     {
         string save = "{\"started\":\"" + DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") + "\",\"laid\":" + laid + ",\"players\":[{\"ids\":" + mine + "},{\"ids\":" + theirs
-            + "}],\"handcount\":\"1\",\"you\":\"" + you + "\",\"opponent\":\"" + opponent + "\",\"playercount\":\"2\",\"turn\":\"" + turn + "\"}";
+            + "}" + string.Concat(Array.ConvertAll(others, o => ",{\"ids\":" + o + "}")) + "],\"handcount\":\"1\",\"you\":\"" + you + "\",\"opponent\":\"" + opponent
+            + "\",\"playercount\":\"" + (2 + others.Length) + "\",\"turn\":\"" + turn + "\"}";
         Prefs("{" + extraPrefs + "\"savedgame_" + mode + "\":" + System.Text.Json.JsonSerializer.Serialize(save) + "}");
         Program.Start();
         Run("press " + Modes[mode], "press LoadSavedGame", "wait 0.6");
