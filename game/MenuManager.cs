@@ -177,11 +177,11 @@ public class MenuManager : MonoBehaviour {
 
     void Start() {
         newGameLoadSavedGame.text = Language.instance.Get(31);
-        newGameStartNewGame.text = Language.instance.Get(32);
+        newGameStartNewGame.text = Language.instance.Get((int) XMLTag.startNewGame);
 
-        loadingContainerText.text = Language.instance.Get(41);
+        loadingContainerText.text = Language.instance.Get((int) XMLTag.loading);
 
-        designBottomTxt.text = Language.instance.Get(21);
+        designBottomTxt.text = Language.instance.Get((int) XMLTag.design);
         settingsBottomTxt.text = Language.instance.Get(42);
 
         gameModeBtns[0].GetComponentInChildren<Text>().text = Language.instance.Get(24);
@@ -266,15 +266,15 @@ public class MenuManager : MonoBehaviour {
 
         StaticData.gameType = mode;
         newGameTitle.text = Language.instance.Get(24 + mode);
-        if (mode == 0) {
+        if (mode == (int) GameType.Traditional) {
             newGameMainRule.text = Language.instance.Get(27);
             newGameBoneyard.text = Language.instance.Get(38);
             newGameSpinner.text = Language.instance.Get(30);
-        } else if(mode == 1) {
+        } else if(mode == (int) GameType.BlockGame) {
             newGameMainRule.text = Language.instance.Get(27);
             newGameBoneyard.text = Language.instance.Get(29);
             newGameSpinner.text = Language.instance.Get(30);
-        } else if (mode == 2) {
+        } else if (mode == (int) GameType.AllFives) {
             newGameMainRule.text = Language.instance.Get(40);
             newGameBoneyard.text = Language.instance.Get(38);
             newGameSpinner.text = Language.instance.Get(39);
@@ -312,7 +312,7 @@ public class MenuManager : MonoBehaviour {
 
                     string str = "";
                     if (savedGame["handcount"] != null) {
-                        str = Language.instance.Get(12) + " " + savedGame["handcount"].Value + " - ";
+                        str = Language.instance.Get((int) XMLTag.hand) + " " + savedGame["handcount"].Value + " - ";
                     }
                     if (savedGame["you"] != null && savedGame["opponent"] != null) {
                         str += (Language.instance.Get(33) + " " + savedGame["you"].Value + " / " + savedGame["opponent"].Value + " " + Language.instance.Get(34));
@@ -478,8 +478,8 @@ public class MenuManager : MonoBehaviour {
 
         _SM.PlaySound("click");
         settingsTitle.text = Language.instance.Get(42);
-        settingsSoundText.text = Language.instance.Get(43);
-        settingsMusicText.text = Language.instance.Get(44);
+        settingsSoundText.text = Language.instance.Get((int) XMLTag.glb_sound);
+        settingsMusicText.text = Language.instance.Get((int) XMLTag.glb_music);
         if (StaticData.hasSound) {
             soundImg.sprite = hasSoundSprite;
         } else {
@@ -552,10 +552,10 @@ public class MenuManager : MonoBehaviour {
 
         _SM.PlaySound("click");
 
-        designYouCollectedTxt.text = Language.instance.Get(49);
-        designTipTxt.text = Language.instance.Get(50);
-        designBgTxt.text = Language.instance.Get(51);
-        designDominoesTxt.text = Language.instance.Get(52);
+        designYouCollectedTxt.text = Language.instance.Get((int) XMLTag.you_collected);
+        designTipTxt.text = Language.instance.Get((int) XMLTag.You_can_use_the_star_to_buy_new_design);
+        designBgTxt.text = Language.instance.Get((int) XMLTag.backgrounds);
+        designDominoesTxt.text = Language.instance.Get((int) XMLTag.dominoes);
 
         designStarCountTxt.text = StaticData.stars.ToString();
 
@@ -611,11 +611,11 @@ public class MenuManager : MonoBehaviour {
             itemToUnlockIsBG = true;
             idxItemToUnlock = idx;
             unlockContainer.SetActive(true);
-            unlockContainer.GetComponentsInChildren<Text>(true)[0].text = Language.instance.Get(53);
+            unlockContainer.GetComponentsInChildren<Text>(true)[0].text = Language.instance.Get((int) XMLTag.unlock_this_background);
             if (StaticData.bgPrices[idx - 1] > StaticData.stars) {
                 _SM.PlaySound("cash");
                 unlockContainer.GetComponentsInChildren<Text>(true)[1].transform.parent.gameObject.SetActive(true);
-                unlockContainer.GetComponentsInChildren<Text>(true)[1].text = Language.instance.Get(54);
+                unlockContainer.GetComponentsInChildren<Text>(true)[1].text = Language.instance.Get((int) XMLTag.not_enough_collected_stars);
                 unlockContainer.GetComponentsInChildren<Text>(true)[2].transform.parent.gameObject.SetActive(false);
             } else {
                 _SM.PlaySound("locked");
@@ -637,11 +637,11 @@ public class MenuManager : MonoBehaviour {
             itemToUnlockIsBG = false;
             idxItemToUnlock = idx;
             unlockContainer.SetActive(true);
-            unlockContainer.GetComponentsInChildren<Text>(true)[0].text = Language.instance.Get(53);
+            unlockContainer.GetComponentsInChildren<Text>(true)[0].text = Language.instance.Get((int) XMLTag.unlock_this_background);
             if (StaticData.dominoesPrices[idx - 1] > StaticData.stars) {
                 _SM.PlaySound("cash");
                 unlockContainer.GetComponentsInChildren<Text>(true)[1].transform.parent.gameObject.SetActive(true);
-                unlockContainer.GetComponentsInChildren<Text>(true)[1].text = Language.instance.Get(54);
+                unlockContainer.GetComponentsInChildren<Text>(true)[1].text = Language.instance.Get((int) XMLTag.not_enough_collected_stars);
                 unlockContainer.GetComponentsInChildren<Text>(true)[2].transform.parent.gameObject.SetActive(false);
             } else {
                 _SM.PlaySound("locked");

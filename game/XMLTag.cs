@@ -1,5 +1,6 @@
 /// <summary>
-/// Names of the Language texts that GameManager shows; each is the key of that text.
+/// Names of the Language texts that GameManager and MenuManager show; each is the key of that
+/// text.
 /// </summary>
 public enum XMLTag
 {
