@@ -161,7 +161,7 @@ public class GameManager : MonoBehaviour
 
 	private void Awake()
 	{
-		screenRatio = (float) Screen.width / (float)Screen.height;
+		screenRatio = (float) Screen.width / Screen.height;
 		m_Raycaster = mainCanvas.GetComponent<GraphicRaycaster>();
 		m_EventSystem = FindObjectOfType<EventSystem>();
 		
@@ -234,9 +234,7 @@ public class GameManager : MonoBehaviour
 		if(gameEnded || handEnded)
 			return;
 		
-		float paddingTopUI = 0;
-		paddingTopUI = 100;
-		paddingDownUI = 150;
+		float paddingTopUI = 100;
 		// The bottom padding shrinks as the screen gets wider. A ratio of 0.5 gives 165 and a
 		// ratio of 0.75 gives 97.5. The tile widths below are derived from this value, so it must
 		// be set first.
@@ -257,7 +255,7 @@ public class GameManager : MonoBehaviour
 		paddingDownUI = mainPlayerHandParent.GetComponent<RectTransform>().sizeDelta.y;
 		
 		// The board spans from the top of the hand area to the top opponent's row.
-		boardHeightUI = screenSizeUI.y - paddingDownUI - Mathf.Abs(topOpponentHand.parent.GetComponent<RectTransform>().anchoredPosition.y - 0);
+		boardHeightUI = screenSizeUI.y - paddingDownUI - Mathf.Abs(topOpponentHand.parent.GetComponent<RectTransform>().anchoredPosition.y);
 		if(StaticData.playerCount == 2)
 		{
 			// In a two-player game the board takes the whole width. Its centre offset feeds the
@@ -427,8 +425,8 @@ public class GameManager : MonoBehaviour
 		// This picks the starting player. The highest double wins. If nobody holds a double, the
 		// highest pip total wins. The search is seeded with player 0's first tile, so player 0
 		// starts when nothing beats it.
-		int whiteDouble = players[0].idsInHand[0];
-		bool pickedIsDouble = dominoManagers[whiteDouble].isDouble();
+		int pickedId = players[0].idsInHand[0];
+		bool pickedIsDouble = dominoManagers[pickedId].isDouble();
 		int tmpid;
 		bool tmpisDouble;
 		for (int i = 0; i < StaticData.playerCount; i++) {
@@ -437,12 +435,12 @@ public class GameManager : MonoBehaviour
 				tmpisDouble = dominoManagers[tmpid].isDouble();
 				// A double beats any non-double. Between two doubles, the higher value wins.
 				// Between two non-doubles, the higher sum wins. Ties keep the earlier holder.
-				if((pickedIsDouble && tmpisDouble && dominoManagers[tmpid].values[0] > dominoManagers[whiteDouble].values[0]) ||
+				if((pickedIsDouble && tmpisDouble && dominoManagers[tmpid].values[0] > dominoManagers[pickedId].values[0]) ||
 				   (!pickedIsDouble && tmpisDouble) ||
-				   (!pickedIsDouble && !tmpisDouble && (dominoManagers[tmpid].values[0] + dominoManagers[tmpid].values[1] > dominoManagers[whiteDouble].values[0] + dominoManagers[whiteDouble].values[1])))
+				   (!pickedIsDouble && !tmpisDouble && (dominoManagers[tmpid].values[0] + dominoManagers[tmpid].values[1] > dominoManagers[pickedId].values[0] + dominoManagers[pickedId].values[1])))
 				{
 					playerTurn = i;
-					whiteDouble = tmpid;
+					pickedId = tmpid;
 					pickedIsDouble = tmpisDouble;
 				}
 			}
@@ -472,11 +470,10 @@ public class GameManager : MonoBehaviour
 		int id = 0;
 		for (int i = 0; i <= 6; i++) {
 			for (int j = i; j <= 6; j++) {
-				int domino_id = id;
 				GameObject dominoObj = Object.Instantiate (dominoPrefab, board);
 				DominoManager dominoObjManager = dominoObj.AddComponent<DominoManager>();
 				dominoObjManager.trans = dominoObj.transform;
-				dominoObjManager.domino_id = domino_id;
+				dominoObjManager.domino_id = id;
 				dominoObjManager.values[0] = i;
 				dominoObjManager.values[1] = j;
 				
@@ -487,10 +484,10 @@ public class GameManager : MonoBehaviour
 				dominoObj.GetComponentsInChildren<SpriteRenderer>(true)[1].sprite = GetFaceSprite(i);
 				dominoObj.GetComponentsInChildren<SpriteRenderer>(true)[2].sprite = GetFaceSprite(j);
 				
-				dominoManagers [domino_id] = dominoObjManager;
+				dominoManagers [id] = dominoObjManager;
 				dominoObj.SetActive (false);
 				// Every tile starts in the pool. Dealing and laying remove tiles from it.
-				boneyardDominoes.Add (domino_id);
+				boneyardDominoes.Add (id);
 				id++;
 			}
 		}
@@ -1379,34 +1376,34 @@ public class GameManager : MonoBehaviour
 	void PlayOpponent()
 	{
 		// Pick the first playable domino
-		int random_id = 0;
+		int picked_id = 0;
 		foreach (KeyValuePair <int, List<int>> pair in possibleMoves)
 		{
-			random_id = pair.Key;
+			picked_id = pair.Key;
 			break;
 		}
 		// The tile is lifted out of its hand so its anchored position is measured in the
 		// full-screen UI space.
-		dominosUIRects [random_id].SetParent (dominosUIRects [random_id].parent.parent.parent);
+		dominosUIRects [picked_id].SetParent (dominosUIRects [picked_id].parent.parent.parent);
 		// This converts centre-anchored UI units back to pixels, so the board tile can start where
 		// the hand tile was.
-		Vector2 rectSSpos = new Vector2((dominosUIRects[random_id].anchoredPosition.x + screenSizeUI.x / 2) / screenSizeUI.x * screenSize.x, (dominosUIRects[random_id].anchoredPosition.y + screenSizeUI.y / 2) / screenSizeUI.y * screenSize.y);
+		Vector2 rectSSpos = new Vector2((dominosUIRects[picked_id].anchoredPosition.x + screenSizeUI.x / 2) / screenSizeUI.x * screenSize.x, (dominosUIRects[picked_id].anchoredPosition.y + screenSizeUI.y / 2) / screenSizeUI.y * screenSize.y);
 		cameraRay = mainCam.ScreenPointToRay(rectSSpos);
 		
 		if (Physics.Raycast (cameraRay, out groundHit, 20) )
 		{
 			if (groundHit.transform == groundTrans) {
-				dominoManagers[random_id].lastLocalPosition = new Vector3(groundHit.point.x, 0, groundHit.point.z);
+				dominoManagers[picked_id].lastLocalPosition = new Vector3(groundHit.point.x, 0, groundHit.point.z);
 			}
 		}
-		dominoManagers[random_id].lastLocalEulerAngles = new Vector3 (0, 90, 0);
+		dominoManagers[picked_id].lastLocalEulerAngles = new Vector3 (0, 90, 0);
 		
 		_SM.PlaySound("domino", 0.8f);
-		LayDomino (random_id, possibleMoves[random_id][0]);
+		LayDomino (picked_id, possibleMoves[picked_id][0]);
 		LayDominoesOnBoard();
 		
-		Object.Destroy (dominosUIRects [random_id].gameObject);
-		players [playerTurn].idsInHand.Remove (random_id);
+		Object.Destroy (dominosUIRects [picked_id].gameObject);
+		players [playerTurn].idsInHand.Remove (picked_id);
 		players [playerTurn].dominoes_in_hand--;
 		DisplayPlayerHands ();
 
@@ -1682,8 +1679,7 @@ public class GameManager : MonoBehaviour
 		else
 		{
 			layed_increment_id++;
-			int tmpLayedId = layed_increment_id;
-			dominoManagers[id].layed_id = tmpLayedId;
+			dominoManagers[id].layed_id = layed_increment_id;
 			dominoManagers[id].first_connected_id = connected_id;
 			int valueToConnect;
 			// This finds which pip value the link shares. A double links by its own value.
@@ -2035,12 +2031,10 @@ public class GameManager : MonoBehaviour
 		StartCoroutine(MoveDominoToNewPlace(id, new Vector3(posX0, 0, posY0), newEulerAngles));
 	}
 	
-	IEnumerator MoveDominoToNewPlace(int id, Vector3 pos, Vector3 rot)
+	IEnumerator MoveDominoToNewPlace(int id, Vector3 targetPos, Vector3 targetRot)
 	{
 		float t = 0;
-		Vector3 targetPos = pos;
 		Vector3 diffPos = targetPos - dominoManagers [id].lastLocalPosition;
-		Vector3 targetRot = rot;
 		Vector3 diffRot = targetRot - dominoManagers [id].lastLocalEulerAngles;
 		while (t < 1) {
 			dominoManagers [id].trans.localPosition = dominoManagers [id].lastLocalPosition + diffPos * t;
